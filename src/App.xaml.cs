@@ -1,4 +1,3 @@
-using AiChatBotApp.Views;
 using Microsoft.Maui.Storage;
 
 namespace AiChatBotApp;

@@ -51,7 +51,7 @@ namespace AiChatBotApp
             };
             // Binds once to messageList. Later changes are pushed by resetting ItemsSource, not
             // through this binding.
-            LvMessage.SetBinding(ItemsView.ItemsSourceProperty, binding);
+            LvMessage.SetBinding(ListView.ItemsSourceProperty, binding);
         }
 
         private void Button_Clicked(object sender, EventArgs e)
@@ -65,7 +65,7 @@ namespace AiChatBotApp
         }
         async void getAnswer(string message)
         {
-            string url = "https://beta.chatservice.example/AIChatBot/sendchatmessage.php";
+            string url = Environment.GetEnvironmentVariable("CHAT_SERVICE_URL") ?? "https://beta.chatservice.example/AIChatBot/sendchatmessage.php";
             HttpClient client = new HttpClient();
             var request = new HttpRequestMessage(HttpMethod.Post, url)
             {

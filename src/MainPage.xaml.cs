@@ -36,7 +36,7 @@ public partial class MainPage : ContentPage
     {
         string email = EtUserName.Text;
         string password = EtPassword.Text;
-        string baseUrl = "https://app.example/mobile-services/ChatService/v2";
+        string baseUrl = Environment.GetEnvironmentVariable("LOGIN_SERVICE_URL") ?? "https://app.example/mobile-services/ChatService/v2";
         HttpClient client = new HttpClient();
         var login_request = new HttpRequestMessage(HttpMethod.Post, baseUrl + "/login.php");
         // Sends the body as JSON {"username": ..., "password": ...}, taking the key names from the
