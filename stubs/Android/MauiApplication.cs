@@ -13,15 +13,12 @@ public abstract class MauiApplication
 	{
 	}
 
-	public IServiceProvider Services { get; private set; }
-
 	public IApplication Application { get; private set; }
 
 	protected abstract MauiApp CreateMauiApp();
 
 	public virtual void OnCreate()
 	{
-		Services = CreateMauiApp().Services;
-		Application = Services.GetRequiredService<IApplication>();
+		Application = CreateMauiApp().Services.GetRequiredService<IApplication>();
 	}
 }
