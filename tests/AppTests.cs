@@ -22,10 +22,12 @@ public class AppTests
 		return url;
 	}
 
+	static string NewPreferencesFile() => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+
 	static Phone Start(string preferencesFile = null)
 	{
 		_ = Service;
-		var phone = new Phone(preferencesFile ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
+		var phone = new Phone(preferencesFile ?? NewPreferencesFile());
 		phone.Start();
 		return phone;
 	}
@@ -59,7 +61,7 @@ public class AppTests
 	[Fact]
 	public void StartWithSavedUserOpensChatRoomGreetingUser()
 	{
-		var preferences = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+		var preferences = NewPreferencesFile();
 		LoggedIn(preferences);
 
 		var phone = Start(preferences);

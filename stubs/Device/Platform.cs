@@ -51,7 +51,7 @@ public sealed class UiThread : SynchronizationContext, IDispatcher, IDispatcherP
 	/// <summary>Runs the action on this thread and returns once nothing is left to do.</summary>
 	public void Run(Action action)
 	{
-		Post(_ => action(), null);
+		Dispatch(action);
 		lock (queue)
 			while (pending > 0)
 				Monitor.Wait(queue);
