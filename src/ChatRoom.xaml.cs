@@ -66,13 +66,23 @@ namespace AiChatBotApp
         async void getAnswer(string message)
         {
             string url = Environment.GetEnvironmentVariable("CHAT_SERVICE_URL") ?? "https://beta.chatservice.example/AIChatBot/sendchatmessage.php";
-            HttpClient client = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, url)
+            using HttpClient client = new HttpClient();
+            using var request = new HttpRequestMessage(HttpMethod.Post, url)
             {
                 Content = new StringContent(JsonSerializer.Serialize(new { user_id = current_user.user_id, prompt = message, context_id = context_id }),
                 Encoding.UTF8, "application/json")
             };
-            var response = await client.SendAsync(request);
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.SendAsync(request);
+            }
+            catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
+            {
+                // No network or no answer in time: the same retry alert as a failed request.
+                await DisplayAlert("Error", "Try again later", "OK");
+                return;
+            }
             if(response.IsSuccessStatusCode)
             {
                 var message_data = await response.Content.ReadAsStringAsync();
@@ -85,7 +95,7 @@ namespace AiChatBotApp
                     ChatModule c = new ChatModule
                     {
                         userId = current_user.user_id,
-                        message = EtMessage.Text,
+                        message = message,
                         messageid = "112"
                     };
 
@@ -121,7 +131,7 @@ namespace AiChatBotApp
                 await DisplayAlert("Error", "Try again later", "OK");
             }
         }
-        private void Button_Clicked_1(object sender, EventArgs e)
+        private async void Button_Clicked_1(object sender, EventArgs e)
         {
             // The three keys removed here are the ones the constructor reads. A ChatRoom built
             // after this sees empty strings for name and id.
@@ -133,7 +143,9 @@ namespace AiChatBotApp
                 
             };
             NavigationPage.SetHasBackButton(mp, false);
-            Navigation.PushAsync(mp);
+            await Navigation.PushAsync(mp);
+            // Takes this chat room off the stack, so the back button cannot return to it.
+            Navigation.RemovePage(this);
         }
 
         private void Button_Clicked_2(object sender, EventArgs e)

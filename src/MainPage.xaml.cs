@@ -37,13 +37,23 @@ public partial class MainPage : ContentPage
         string email = EtUserName.Text;
         string password = EtPassword.Text;
         string baseUrl = Environment.GetEnvironmentVariable("LOGIN_SERVICE_URL") ?? "https://app.example/mobile-services/ChatService/v2";
-        HttpClient client = new HttpClient();
-        var login_request = new HttpRequestMessage(HttpMethod.Post, baseUrl + "/login.php");
+        using HttpClient client = new HttpClient();
+        using var login_request = new HttpRequestMessage(HttpMethod.Post, baseUrl + "/login.php");
         // Sends the body as JSON {"username": ..., "password": ...}, taking the key names from the
         // anonymous type's members.
         var content = new StringContent(System.Text.Json.JsonSerializer.Serialize(new { username = email, password = password }), null, "application/json");
         login_request.Content = content;
-        var response = await client.SendAsync(login_request);
+        HttpResponseMessage response;
+        try
+        {
+            response = await client.SendAsync(login_request);
+        }
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
+        {
+            // No network or no answer in time: the same alert as a failed login.
+            await DisplayAlert("Error", "Invalid username or password.", "OK");
+            return;
+        }
         if (response.IsSuccessStatusCode)
         {
             var loginResponse = System.Text.Json.JsonSerializer.Deserialize<LoginModel>(await response.Content.ReadAsStringAsync());

@@ -10,6 +10,7 @@ namespace AiChatBotApp.Tests;
 public class AppTests
 {
 	const string Greeting = "hi Ann Lee. How can I help you?";
+	const string NoServer = "http://127.0.0.1:1";
 	static readonly string Service = StartService();
 
 	static string StartService()
@@ -94,8 +95,18 @@ public class AppTests
 		phone.Input("3");
 		phone.Input("2 wrong");
 		phone.Input("3");
+		phone.Input("2 ann-secret");
+		try
+		{
+			Environment.SetEnvironmentVariable("LOGIN_SERVICE_URL", NoServer);
+			phone.Input("3");
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("LOGIN_SERVICE_URL", Service);
+		}
 
-		Assert.Equal(["|Please enter email|OK", "|Please enter password|Ok", "Error|Invalid username or password.|OK"], phone.Alerts);
+		Assert.Equal(["|Please enter email|OK", "|Please enter password|Ok", "Error|Invalid username or password.|OK", "Error|Invalid username or password.|OK"], phone.Alerts);
 		Assert.IsType<MainPage>(phone.ShownPage);
 		Assert.False(Preferences.Default.ContainsKey("USER_ID"));
 	}
@@ -123,14 +134,16 @@ public class AppTests
 			Ask(phone, "status failed");
 			Environment.SetEnvironmentVariable("CHAT_SERVICE_URL", Service + "/missing.php");
 			Ask(phone, "not found");
+			Environment.SetEnvironmentVariable("CHAT_SERVICE_URL", NoServer + "/sendchatmessage.php");
+			Ask(phone, "no network");
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("CHAT_SERVICE_URL", Service + "/sendchatmessage.php");
 		}
 
-		Assert.Equal(["|Please enter a valid message|Ok", "Error|Try again later|OK", "Error|Try again later|OK"], phone.Alerts);
-		Assert.Contains("[3] Enter message here: not found\n", phone.Screen);
+		Assert.Equal(["|Please enter a valid message|Ok", "Error|Try again later|OK", "Error|Try again later|OK", "Error|Try again later|OK"], phone.Alerts);
+		Assert.Contains("[3] Enter message here: no network\n", phone.Screen);
 		Assert.DoesNotContain("right:", phone.Screen);
 	}
 
@@ -156,6 +169,7 @@ public class AppTests
 
 		var page = Assert.IsType<MainPage>(phone.ShownPage);
 		Assert.False(NavigationPage.GetHasBackButton(page));
+		Assert.DoesNotContain(page.Navigation.NavigationStack, shown => shown is ChatRoom);
 		Assert.False(Preferences.Default.ContainsKey("USER_ID"));
 		Assert.False(Preferences.Default.ContainsKey("USER_FIRST_NAME"));
 		Assert.False(Preferences.Default.ContainsKey("USER_LAST_NAME"));
