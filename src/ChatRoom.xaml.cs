@@ -5,7 +5,6 @@ namespace AiChatBotApp
 {
     public partial class ChatRoom : ContentPage
     {
-        ListView lx;
         MainPage.Userdata current_user;
 
         string system_id = "";
@@ -138,10 +137,7 @@ namespace AiChatBotApp
             Preferences.Default.Remove("USER_FIRST_NAME");
             Preferences.Default.Remove("USER_ID");
             Preferences.Default.Remove("USER_LAST_NAME");
-            MainPage mp = new MainPage
-            {
-                
-            };
+            MainPage mp = new MainPage();
             NavigationPage.SetHasBackButton(mp, false);
             await Navigation.PushAsync(mp);
             // Takes this chat room off the stack, so the back button cannot return to it.
