@@ -1,3 +1,4 @@
+using AiChatBotApp.Models;
 using Microsoft.Maui.Storage;
 
 namespace AiChatBotApp;
@@ -15,7 +16,7 @@ public partial class App : Application
 
 
         // Check for a stored user id in preferences
-        bool hasId = Preferences.Default.ContainsKey("USER_ID");
+        bool hasId = Preferences.Default.ContainsKey(Constants.USER_ID);
 
 		//If user ID exist navigate to main page
 		if (hasId)

@@ -28,9 +28,9 @@ namespace AiChatBotApp
             InitializeComponent();
             this.current_user = new MainPage.Userdata()
             {
-                user_id = Preferences.Default.Get("USER_ID", ""),
-                firstname = Preferences.Default.Get("USER_FIRST_NAME", ""),
-                lastname = Preferences.Default.Get("USER_LAST_NAME", "")
+                user_id = Preferences.Default.Get(Constants.USER_ID, ""),
+                firstname = Preferences.Default.Get(Constants.USER_FIRST_NAME, ""),
+                lastname = Preferences.Default.Get(Constants.USER_LAST_NAME, "")
             };
             // Replies and the greeting are tagged with this id. ChatTemplateSelector compares it
             // against the same literal.
@@ -134,9 +134,9 @@ namespace AiChatBotApp
         {
             // The three keys removed here are the ones the constructor reads. A ChatRoom built
             // after this sees empty strings for name and id.
-            Preferences.Default.Remove("USER_FIRST_NAME");
-            Preferences.Default.Remove("USER_ID");
-            Preferences.Default.Remove("USER_LAST_NAME");
+            Preferences.Default.Remove(Constants.USER_FIRST_NAME);
+            Preferences.Default.Remove(Constants.USER_ID);
+            Preferences.Default.Remove(Constants.USER_LAST_NAME);
             MainPage mp = new MainPage();
             NavigationPage.SetHasBackButton(mp, false);
             await Navigation.PushAsync(mp);

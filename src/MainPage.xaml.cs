@@ -1,3 +1,5 @@
+using AiChatBotApp.Models;
+
 namespace AiChatBotApp;
 
 public partial class MainPage : ContentPage
@@ -77,12 +79,12 @@ public partial class MainPage : ContentPage
     void setupNewUser(Userdata user_data)
     {
 
-        Microsoft.Maui.Storage.Preferences.Default.Remove("USER_FIRST_NAME");
-        Microsoft.Maui.Storage.Preferences.Default.Remove("USER_ID");
-        Microsoft.Maui.Storage.Preferences.Default.Remove("USER_LAST_NAME");
-        Microsoft.Maui.Storage.Preferences.Default.Set("USER_ID", user_data.user_id);
-        Microsoft.Maui.Storage.Preferences.Default.Set("USER_FIRST_NAME", user_data.firstname);
-        Microsoft.Maui.Storage.Preferences.Default.Set("USER_LAST_NAME", user_data.lastname);
+        Microsoft.Maui.Storage.Preferences.Default.Remove(Constants.USER_FIRST_NAME);
+        Microsoft.Maui.Storage.Preferences.Default.Remove(Constants.USER_ID);
+        Microsoft.Maui.Storage.Preferences.Default.Remove(Constants.USER_LAST_NAME);
+        Microsoft.Maui.Storage.Preferences.Default.Set(Constants.USER_ID, user_data.user_id);
+        Microsoft.Maui.Storage.Preferences.Default.Set(Constants.USER_FIRST_NAME, user_data.firstname);
+        Microsoft.Maui.Storage.Preferences.Default.Set(Constants.USER_LAST_NAME, user_data.lastname);
         var page = new ChatRoom();
         // Hides the back button so the chat room offers no way back to this login page.
         NavigationPage.SetHasBackButton(page, false);
