@@ -183,7 +183,7 @@ public class AppTests
 		Ask(phone, "Where am I?");
 
 		Assert.Contains($"  left: {Greeting}\n  right: Where am I?\n  left: You asked \"Where am I?\"", phone.Screen);
-		var selector = (ChatTemplateSelector)phone.ShownPage.Resources["catTemplateSelector"];
+		var selector = (ChatTemplateSelector)phone.ShownPage.Resources["chatTemplateSelector"];
 		Assert.Same(phone.ShownPage.Resources["OutgoingMessage"], selector.SelectTemplate(new Models.ChatModule { userId = "99" }, null));
 		Assert.Same(phone.ShownPage.Resources["IncomingMessage"], selector.SelectTemplate(new Models.ChatModule { userId = "1" }, null));
 	}
