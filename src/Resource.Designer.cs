@@ -31,49 +31,6 @@ namespace AiChatBotApp {
 			private Boolean() {
 			}
 		}
-		
-		public partial class Color {
-			static Color() {
-				Android.Runtime.ResourceIdManager.UpdateIdValues();
-			}
-			
-			private Color() {
-			}
-		}
-		
-		public partial class Style {
-			
-			static Style() {
-				 global::Android.Runtime.ResourceIdManager.UpdateIdValues(); 
-			}
-			
-			private Style() {
-			}
-		}
-
-		public partial class Styleable {
-
-			private Styleable()
-			{
-			}
-		}
-		
-		public partial class Xml {
-			
-			// aapt resource value: 0x7f120000
-			public const int image_share_filepaths = 2131886080;
-			
-			// aapt resource value: 0x7f120001
-			public const int microsoft_maui_essentials_fileprovider_file_paths = 2131886081;
-			
-			static Xml()  {
-				Android.Runtime.ResourceIdManager.UpdateIdValues();
-			}
-
-			private Xml()
-			{
-			}
-		}
 	}
 }
 #pragma warning restore 1591
